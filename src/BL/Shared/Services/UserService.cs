@@ -11,10 +11,12 @@ namespace CaldeZo.GarnoVan.BL.Shared.Services
     {
         public static UserInformation UserInformation;
 
+        public static string ServiceUrl = "https://sso.service-portal.example/MobileApplicationApi/";
+
         public async Task<UserInformation> GetUserInformation(Credentials credentials)
         {
 
-                var client = new RestClient("https://sso.service-portal.example/MobileApplicationApi/");
+                var client = new RestClient(ServiceUrl);
                 client.Authenticator = new HttpBasicAuthenticator(credentials.Username, new string(credentials.Password));
 
                 var request = new RestRequest("MobileAPI.svc/user/{username}", Method.GET);

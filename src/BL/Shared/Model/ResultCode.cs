@@ -1,0 +1,8 @@
+namespace CaldeZo.GarnoVan.BL.Shared.Model
+{
+    public enum ResultCode
+    {
+        OK = 0,
+        AccountSuspended = 1
+    }
+}
