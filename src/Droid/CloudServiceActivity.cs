@@ -6,8 +6,6 @@ using Android.Views;
 using Android.Webkit;
 using Android.Widget;
 using CaldeZo.GarnoVan.Droid.Utils;
-using CaldeZo.GarnoVan.Droid.Utils.BE;
-using CaldeZo.GarnoVan.Droid.LanguageManager;
 
 namespace CaldeZo.GarnoVan.Droid
 {

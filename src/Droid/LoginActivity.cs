@@ -8,10 +8,8 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using CaldeZo.GarnoVan.Droid.Utils;
-using CaldeZo.GarnoVan.Droid.Utils.BE;
 using CaldeZo.GarnoVan.BL.Shared.Model;
 using ResultCode = CaldeZo.GarnoVan.BL.Shared.Model.ResultCode;
-using CaldeZo.GarnoVan.Droid.LanguageManager;
 using Android.Views.InputMethods;
 using Android.Net;
 

@@ -26,10 +26,10 @@ namespace Android.App
 
     public class Activity : Context
     {
-        private View content;
         public readonly List<DialogFragment> Dialogs = new List<DialogFragment>();
 
         public Intent Intent { get; set; }
+        public View ContentView { get; private set; }
         public FragmentManager FragmentManager => new FragmentManager(this);
 
         internal void Create() => OnCreate(null);
@@ -39,8 +39,8 @@ namespace Android.App
         public virtual void OnBackPressed() => Finish();
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
-        public void SetContentView(int layoutResID) => content = new LayoutInflater().Inflate(layoutResID, null, false);
-        public T FindViewById<T>(int id) where T : View => content.FindViewById<T>(id);
+        public void SetContentView(int layoutResID) => ContentView = new LayoutInflater().Inflate(layoutResID, null, false);
+        public T FindViewById<T>(int id) where T : View => ContentView.FindViewById<T>(id);
         public void Finish() => Device.Activities.Remove(this);
     }
 

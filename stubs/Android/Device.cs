@@ -54,13 +54,10 @@ namespace Android.App
             looper.RunUntilIdle();
         }
 
-        // The view with that id name: on the topmost dialog first, then on the top activity.
-        public static T Find<T>(string idName) where T : View
-        {
-            int id = Resources.GetIdentifier(idName, "id", null);
-            return Top.Dialogs.AsEnumerable().Reverse().Select(d => d.View.FindViewById<T>(id)).FirstOrDefault(v => v != null)
-                ?? Top.FindViewById<T>(id) ?? throw new ArgumentException("no view " + idName + " on the screen");
-        }
+        // The view with that id name on the screen: the topmost dialog where one is shown, else the top activity.
+        public static T Find<T>(string idName) where T : View =>
+            (Top.Dialogs.LastOrDefault()?.View ?? Top.ContentView).FindViewById<T>(Resources.GetIdentifier(idName, "id", null))
+            ?? throw new ArgumentException("no view " + idName + " on the screen");
 
         public static void Back() => Run(() =>
         {
