@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using Android.App;
 using Android.Content;
+using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -27,6 +28,7 @@ namespace CaldeZo.GarnoVan.Tests
         }
 
         private static void Tap(string id) => Device.Run(() => Device.Find<View>(id).Tap());
+        private static void Pull() => Device.Run(() => Device.Find<SwipeRefreshLayout>("refresher").Pull());
         private static void Type(string id, string text) => Device.Run(() => Device.Find<TextView>(id).Text = text);
         private static string Text(string id) => Device.Find<TextView>(id).Text;
         private static string Screen => Device.Top?.GetType().Name;
@@ -187,14 +189,14 @@ namespace CaldeZo.GarnoVan.Tests
                 users[1]["CloudServices"].AsArray().Add(new JsonObject { ["Type"] = 2, ["Link"] = "https://vps.example/monitor/ht=ben" });
                 File.WriteAllText(usersFile, users.ToJsonString());
 
-                Device.Run(() => Device.Find<Android.Support.V4.Widget.SwipeRefreshLayout>("refresher").Pull());
+                Pull();
                 Image("btnVirtualServer", Resource.Drawable.VPSActive, 1f);
-                Assert.False(Device.Find<Android.Support.V4.Widget.SwipeRefreshLayout>("refresher").Refreshing);
+                Assert.False(Device.Find<SwipeRefreshLayout>("refresher").Refreshing);
 
                 Tap("btnUserInformation");
                 users[1]["ResultCode"] = 1;
                 File.WriteAllText(usersFile, users.ToJsonString());
-                Device.Run(() => Device.Find<Android.Support.V4.Widget.SwipeRefreshLayout>("refresher").Pull());
+                Pull();
                 Assert.Equal(String(Resource.String.AccountSuspended), Text("tvMessage"));
                 Device.Back();
                 Assert.Equal(nameof(DialogLoginError), Dialog);
