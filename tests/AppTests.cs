@@ -92,6 +92,8 @@ namespace CaldeZo.GarnoVan.Tests
             Assert.Equal(nameof(DialogLoginError), Dialog);
             Assert.Equal(nameof(LoginActivity), Screen);
             Assert.Null(StoredUsername);
+            Tap("closeDialog");
+            Assert.Equal(ViewStates.Visible, Device.Find<Button>("btnLogin").Visibility);
         }
 
         [Fact]
@@ -157,7 +159,9 @@ namespace CaldeZo.GarnoVan.Tests
         public void CloudStorageLaunchesTheAppOrOffersItsLinks()
         {
             SignIn("anna", "secret");
+            Pull();
             Tap("btnCloudStorage");
+            Assert.Single(Device.Top.Dialogs);
             Assert.Equal(nameof(DialogCloudStorageWarning), Dialog);
             Tap("btnAppStore");
             Assert.Equal("android.intent.action.VIEW https://apps.example/details?id=example.cloudstorage", Opened);
@@ -192,6 +196,12 @@ namespace CaldeZo.GarnoVan.Tests
                 Pull();
                 Image("btnVirtualServer", Resource.Drawable.VPSActive, 1f);
                 Assert.False(Device.Find<SwipeRefreshLayout>("refresher").Refreshing);
+                users[1]["CloudServices"].AsArray().RemoveAt(0);
+                File.WriteAllText(usersFile, users.ToJsonString());
+                Pull();
+                Tap("btnCloudExchange");
+                Assert.Equal(nameof(DialogServiceNotInstalledWarning), Dialog);
+                Tap("closeDialog");
 
                 Tap("btnUserInformation");
                 users[1]["ResultCode"] = 1;
@@ -202,6 +212,17 @@ namespace CaldeZo.GarnoVan.Tests
                 Assert.Equal(nameof(DialogLoginError), Dialog);
                 Tap("closeDialog");
                 Assert.Equal("ben@mail.example", Text("tvEmail"));
+
+                UserService.ServiceUrl = "http://127.0.0.1:9/MobileApplicationApi/";
+                Pull();
+                Tap("closeDialog");
+                Tap("btnCloudService");
+                Pull();
+                Tap("closeDialog");
+                Assert.False(Device.Find<SwipeRefreshLayout>("refresher").Refreshing);
+                Tap("btnCloudExchange");
+                Tap("btnMarketplace");
+                Assert.Equal("android.intent.action.VIEW https://cloudshop.example/", Opened);
             }
             finally
             {

@@ -41,6 +41,7 @@ namespace CaldeZo.GarnoVan.Droid
         private Context context;
         private Resources res;
         private UserInformation userInformation;
+        private EventHandler cloudStorageClick;
         private const string cookieUsernameKey = "username";
         private const string cookiePasswordKey = "password";
         private const string MARKETPLACE_URL = "https://cloudshop.example/";
@@ -115,7 +116,14 @@ namespace CaldeZo.GarnoVan.Droid
                                     Resource.Color.HtmlLight);
             refresher.Refresh += async delegate
             {
-                await RefreshUserInformation();
+                try
+                {
+                    await RefreshUserInformation();
+                }
+                catch (Exception ex)
+                {
+                    ApplicationManager.HandleException(ex, FragmentManager.BeginTransaction());
+                }
                 refresher.Refreshing = false;
             };
         }
@@ -153,6 +161,7 @@ namespace CaldeZo.GarnoVan.Droid
                 e.Handled = false;
             };
             btnCloudExchange.Click -= ShowCloudServiceWarning;
+            btnCloudExchange.Click -= ViewCloudService;
             btnCloudExchange.Click += ShowCloudServiceWarning;
         }
 
@@ -173,6 +182,7 @@ namespace CaldeZo.GarnoVan.Droid
                 e.Handled = false;
             };
             btnVirtualServer.Click -= ShowCloudServiceWarning;
+            btnVirtualServer.Click -= ViewCloudService;
             btnVirtualServer.Click += ShowCloudServiceWarning;
         }
 
@@ -193,6 +203,7 @@ namespace CaldeZo.GarnoVan.Droid
                 e.Handled = false;
             };
             btnVirtualDesktop.Click -= ShowCloudServiceWarning;
+            btnVirtualDesktop.Click -= ViewCloudService;
             btnVirtualDesktop.Click += ShowCloudServiceWarning;
         }
 
@@ -213,6 +224,7 @@ namespace CaldeZo.GarnoVan.Droid
                 e.Handled = false;
             };
             btnCloudStorage.Click -= ShowCloudServiceWarning;
+            btnCloudStorage.Click -= cloudStorageClick;
             btnCloudStorage.Click += ShowCloudServiceWarning;
         }
 
@@ -356,7 +368,8 @@ namespace CaldeZo.GarnoVan.Droid
                     e.Handled = false;
                 };
                 btnCloudStorage.Click -= ShowCloudServiceWarning;  
-                btnCloudStorage.Click += delegate
+                btnCloudStorage.Click -= cloudStorageClick;
+                btnCloudStorage.Click += cloudStorageClick = delegate
                 {
                     try
                     {
@@ -441,7 +454,7 @@ namespace CaldeZo.GarnoVan.Droid
         private void ShowCloudServiceWarning(object sender, EventArgs e)
         {
             FragmentTransaction ftDialog = FragmentManager.BeginTransaction();
-            DialogServiceNotInstalledWarning dialog = new DialogServiceNotInstalledWarning(userInformation.GetUserInformationResult.MarketplaceURL);
+            DialogServiceNotInstalledWarning dialog = new DialogServiceNotInstalledWarning(userInformation?.GetUserInformationResult.MarketplaceURL ?? MARKETPLACE_URL);
             dialog.Show(ftDialog, "dialog fragment");
         }
 

@@ -8,13 +8,15 @@ namespace CaldeZo.GarnoVan.Droid
 {
     public class DialogCloudStorageWarning : DialogFragment
     {
-        private string appStoreLink;
-        private string webUrl;
+        public DialogCloudStorageWarning() : base()
+        {
+        }
 
         public DialogCloudStorageWarning(string appStoreLink, string webUrl) : base()
         {
-            this.appStoreLink = appStoreLink;
-            this.webUrl = webUrl;
+            Arguments = new Bundle();
+            Arguments.PutString("appStoreLink", appStoreLink);
+            Arguments.PutString("webUrl", webUrl);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -24,8 +26,8 @@ namespace CaldeZo.GarnoVan.Droid
             View view = inflater.Inflate(Resource.Layout.DialogCloudStorageWarning, container, false);
 
             Dialog.SetCanceledOnTouchOutside(false);
-            view.FindViewById<Button>(Resource.Id.btnAppStore).Click += (a, b) => OpenLink(appStoreLink);
-            view.FindViewById<Button>(Resource.Id.btnWebLink).Click += (a, b) => OpenLink(webUrl);
+            view.FindViewById<Button>(Resource.Id.btnAppStore).Click += (a, b) => OpenLink(Arguments.GetString("appStoreLink"));
+            view.FindViewById<Button>(Resource.Id.btnWebLink).Click += (a, b) => OpenLink(Arguments.GetString("webUrl"));
             view.FindViewById<Button>(Resource.Id.closeDialog).Click += (a, b) => Dismiss();
             return view;
         }

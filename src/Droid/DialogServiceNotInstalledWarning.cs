@@ -8,11 +8,14 @@ namespace CaldeZo.GarnoVan.Droid
 {
     public class DialogServiceNotInstalledWarning : DialogFragment
     {
-        private string marketplaceUrl;
+        public DialogServiceNotInstalledWarning() : base()
+        {
+        }
 
         public DialogServiceNotInstalledWarning(string marketplaceUrl) : base()
         {
-            this.marketplaceUrl = marketplaceUrl;
+            Arguments = new Bundle();
+            Arguments.PutString("marketplaceUrl", marketplaceUrl);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -24,7 +27,7 @@ namespace CaldeZo.GarnoVan.Droid
             Dialog.SetCanceledOnTouchOutside(false);
             view.FindViewById<Button>(Resource.Id.btnMarketplace).Click += (a, b) =>
             {
-                Activity.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(marketplaceUrl)));
+                Activity.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(Arguments.GetString("marketplaceUrl"))));
                 Dismiss();
             };
             view.FindViewById<Button>(Resource.Id.closeDialog).Click += (a, b) => Dismiss();

@@ -187,10 +187,10 @@ namespace CaldeZo.GarnoVan.Droid
             catch (Exception e)
             {
                 Android.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
+                ToogleProgressBar(false);
 
                 if (e.InnerException is CommunicationException)
                 {
-                    ToogleProgressBar(false);
                     ApplicationManager.ShowErrorDialog(transaction, res.GetString(Resource.String.InternetNotAvailable), true);
                 }
 
@@ -265,15 +265,22 @@ namespace CaldeZo.GarnoVan.Droid
         private float downAlpha = 0.5f;
         private float upAlpha = 1f;
 
+        public DialogLoginError() : base()
+        {
+        }
+
         public DialogLoginError(string errorMessage) : base()
         {
             this.errorMessage = errorMessage;
+            Arguments = new Bundle();
+            Arguments.PutString("errorMessage", errorMessage);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
+            errorMessage = Arguments.GetString("errorMessage");
             View view = inflater.Inflate(Resource.Layout.DialogLogin, container, false);
 
             Dialog.SetCanceledOnTouchOutside(false);

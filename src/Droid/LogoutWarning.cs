@@ -10,6 +10,10 @@ namespace CaldeZo.GarnoVan.Droid
     {
         private ImageButton btnLogout;
 
+        public LogoutWarning() : base()
+        {
+        }
+
         public LogoutWarning(ImageButton btnLogout) : base()
         {
             this.btnLogout = btnLogout;
@@ -25,7 +29,7 @@ namespace CaldeZo.GarnoVan.Droid
             view.FindViewById<Button>(Resource.Id.btnYes).Click += (a, b) => Logout();
             view.FindViewById<Button>(Resource.Id.btnNo).Click += (a, b) =>
             {
-                btnLogout.SetImageResource(Resource.Drawable.Logout);
+                btnLogout?.SetImageResource(Resource.Drawable.Logout);
                 Dismiss();
             };
             return view;

@@ -89,7 +89,14 @@ namespace CaldeZo.GarnoVan.Droid
                     Resource.Color.HtmlLight);
             refresher.Refresh += async delegate
             {
-                await RefreshUserInformation();
+                try
+                {
+                    await RefreshUserInformation();
+                }
+                catch (Exception ex)
+                {
+                    ApplicationManager.HandleException(ex, FragmentManager.BeginTransaction());
+                }
                 refresher.Refreshing = false;
             };
         }

@@ -71,6 +71,7 @@ namespace Android.App
         public Dialog Dialog { get; private set; }
         public View View { get; private set; }
         public bool Cancelable { get; set; } = true;
+        public Bundle Arguments { get; set; }
 
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
@@ -91,7 +92,13 @@ namespace Android.App
 
 namespace Android.OS
 {
-    public class Bundle { }
+    public class Bundle
+    {
+        private readonly Dictionary<string, string> strings = new Dictionary<string, string>();
+
+        public void PutString(string key, string value) => strings[key] = value;
+        public string GetString(string key) => strings.TryGetValue(key, out string value) ? value : null;
+    }
 }
 
 namespace Android.Util
