@@ -271,7 +271,6 @@ namespace CaldeZo.GarnoVan.Droid
 
         public DialogLoginError(string errorMessage) : base()
         {
-            this.errorMessage = errorMessage;
             Arguments = new Bundle();
             Arguments.PutString("errorMessage", errorMessage);
         }
